@@ -5,7 +5,6 @@ using System.IO;
 using System.Data.Common;
 using System.Data.SqlClient;
 using NetworkLayer;
-using NetworkLayer.DALConstructors;
 using IOLicence;
 using logger;
 using TemplateObjet;

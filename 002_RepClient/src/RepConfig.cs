@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using EmbeddedHttpServer;
 using System.Linq;
 using LoadResources;
-using NetworkLayer.DALConstructors;
 using RepClient.Utilitaires;
 
 namespace RepClient

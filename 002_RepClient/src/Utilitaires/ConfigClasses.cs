@@ -1,9 +1,7 @@
 using IOLicence;
 using logger;
 using NetworkLayer;
-using NetworkLayer.DALConstructors;
 using NetworkLayer.Utilitaires;
-using RepCommon;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
