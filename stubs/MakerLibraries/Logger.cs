@@ -74,8 +74,15 @@ namespace logger
         /// <summary>A journal moves on to a new file once its current one reaches this size.</summary>
         public long MaxFileSize = 1024 * 1024;
 
-        private readonly Dictionary<int, StreamWriter> _Writers = new Dictionary<int, StreamWriter>();
-        private readonly Dictionary<int, int> _FileIndexes = new Dictionary<int, int>();
+        /// <summary>The file that a journal writes to.</summary>
+        private class OpenFile
+        {
+            public StreamWriter Writer;
+            public int Index;
+            public long Size;
+        }
+
+        private readonly Dictionary<int, OpenFile> _Writers = new Dictionary<int, OpenFile>();
 
         public string Folder { get; }
 
@@ -119,39 +126,40 @@ namespace logger
                 nur, level, operation, text.Replace("\r", " ").Replace("\n", " "));
             lock (_Writers)
             {
-                _Writers.TryGetValue(nur, out StreamWriter writer);
-                if (writer != null && writer.BaseStream.Length >= MaxFileSize)
+                _Writers.TryGetValue(nur, out OpenFile file);
+                if (file != null && file.Size >= MaxFileSize)
                 {
-                    writer.Dispose();
-                    writer = Open(nur, _FileIndexes[nur] + 1);
+                    file.Writer.Dispose();
+                    file = Open(nur, file.Index + 1);
                 }
-                if (writer == null)
+                if (file == null)
                 {
                     var files = ListFiles(nur);
-                    writer = Open(nur, files.Count > 0 ? files.Last() : 0);
+                    file = Open(nur, files.Count > 0 ? files.Last() : 0);
                 }
-                writer.Write(line + "\n");
+                file.Writer.Write(line + "\n");
+                file.Size += Encoding.UTF8.GetByteCount(line) + 1;
             }
         }
 
-        private StreamWriter Open(int nur, int index)
+        private OpenFile Open(int nur, int index)
         {
             Directory.CreateDirectory(JournalFolder(nur));
             var path = FilePath(nur, index);
             bool isNew = !File.Exists(path);
-            var writer = new StreamWriter(new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete), new UTF8Encoding(false));
-            _Writers[nur] = writer;
-            _FileIndexes[nur] = index;
+            var stream = new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete);
+            var file = new OpenFile { Writer = new StreamWriter(stream, new UTF8Encoding(false)), Index = index, Size = stream.Length };
+            _Writers[nur] = file;
             LogFileOpened?.Invoke(this, new OpenedLogFileEventArgs { IsNewFile = isNew, NUR = nur });
-            return writer;
+            return file;
         }
 
         /// <summary>Writes to disk what the journals hold in memory.</summary>
         public void Flush()
         {
             lock (_Writers)
-                foreach (var writer in _Writers.Values)
-                    writer.Flush();
+                foreach (var file in _Writers.Values)
+                    file.Writer.Flush();
         }
     }
 
