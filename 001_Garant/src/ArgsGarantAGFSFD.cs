@@ -8,9 +8,6 @@ using AvForm.VirtualForms;
 using Parametre;
 using piu_Garant;
 using Browse;
-using Listes;
-using RepCommon;
-using Referencier.Utilitaires;
 using TemplateObjet;
 using TemplateObjet.SystemCaches;
 using VegaControl;
@@ -54,7 +51,7 @@ namespace Garant
 			InitializeComponent();
 			// These three methods are the only ones SaveToString handles. Any other choice would
 			// leave URL and e-mail fields as loaded.
-			sendWorkControl1.ConsiderOnly(SendWorkMethods.Url | SendWorkMethods.File | SendWorkMethods.Email_uniquement);
+			sendWorkControl1.ConsiderOnly(SendWorkMethods.FTP | SendWorkMethods.File | SendWorkMethods.Email);
 		}
 
 		/// <summary>
@@ -132,10 +129,10 @@ namespace Garant
 					_OptionGarant.URL.Protocol = "file";
 					_OptionGarant.URL.Path = sendWorkControl1.FilePath;
 					break;
-				case SendWorkMethods.Url:
+				case SendWorkMethods.FTP:
 					_OptionGarant.URL = sendWorkControl1.URLAddress;
 					break;
-				case SendWorkMethods.Email_uniquement:
+				case SendWorkMethods.Email:
 					_OptionGarant.URL = sendWorkControl1.URLAddress;
 					_OptionGarant.EmailAddress = sendWorkControl1.EMail;
 					_OptionGarant.EmailSubject = sendWorkControl1.Subject;
@@ -479,7 +476,7 @@ namespace Garant
 			this.sendWorkControl1.MinimumSize = new Size(398, 649);
 			this.sendWorkControl1.Name = "sendWorkControl1";
 			this.sendWorkControl1.SaisieFilename = false;
-			this.sendWorkControl1.SelectedMethod = SendWorkMethods.Url;
+			this.sendWorkControl1.SelectedMethod = SendWorkMethods.FTP;
 			this.sendWorkControl1.Size = new Size(398, 649);
 			this.sendWorkControl1.Subject = "";
 			this.sendWorkControl1.TabIndex = 27;
