@@ -40,7 +40,6 @@ namespace CronDesigner.LocalControls
                 Controls.Add(new Label { Text = label, Location = new Point(8, y), AutoSize = true });
                 control.Location = new Point(8, y + 18);
                 control.Width = 370;
-                control.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
                 Controls.Add(control);
                 y += 50;
             }
