@@ -90,6 +90,7 @@ namespace logger
         {
             Folder = folder;
             Directory.CreateDirectory(folder);
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => Flush();
         }
 
         internal string JournalFolder(int nur)
