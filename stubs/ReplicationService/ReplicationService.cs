@@ -84,42 +84,44 @@ namespace ReplicationService
                 if (!IPAddress.IsLoopback(request.RemoteEndPoint.Address))
                     response.StatusCode = 403;
                 else
-                switch (request.Url.AbsolutePath)
                 {
-                    case "/core/api/ACL.SSL":
-                        Reply(context, "");
-                        break;
-                    case "/core/api/Files.Download":
-                        SendFile(context, Path.Combine(Folder, query["file"] ?? ""), false);
-                        break;
-                    case "/core/api/Files.Delete":
-                        var toDelete = Path.Combine(Folder, query["file"] ?? "");
-                        if (!File.Exists(toDelete))
-                            response.StatusCode = 404;
-                        else
-                        {
-                            File.Delete(toDelete);
+                    switch (request.Url.AbsolutePath)
+                    {
+                        case "/core/api/ACL.SSL":
                             Reply(context, "");
-                        }
-                        break;
-                    case "/core/api/Logs.Propagate":
-                        Reply(context, Store(request));
-                        break;
-                    case "/core/api/Logs.RetrievePosition":
-                        var file = JournalFile(int.Parse(query["NUR"]));
-                        string last;
-                        lock (_LogsLock)
-                            last = File.Exists(file) ? File.ReadLines(file).LastOrDefault() ?? "" : "";
-                        Reply(context, last);
-                        break;
-                    case "/sgbdm.php":
-                        var setups = Path.Combine(Folder, "sgbdm", query["get64bits"] == "1" ? "64" : "32");
-                        var setup = Directory.Exists(setups) ? Directory.GetFiles(setups).FirstOrDefault() : null;
-                        SendFile(context, setup ?? "", true);
-                        break;
-                    default:
-                        response.StatusCode = 404;
-                        break;
+                            break;
+                        case "/core/api/Files.Download":
+                            SendFile(context, Path.Combine(Folder, query["file"] ?? ""), false);
+                            break;
+                        case "/core/api/Files.Delete":
+                            var toDelete = Path.Combine(Folder, query["file"] ?? "");
+                            if (!File.Exists(toDelete))
+                                response.StatusCode = 404;
+                            else
+                            {
+                                File.Delete(toDelete);
+                                Reply(context, "");
+                            }
+                            break;
+                        case "/core/api/Logs.Propagate":
+                            Reply(context, Store(request));
+                            break;
+                        case "/core/api/Logs.RetrievePosition":
+                            var file = JournalFile(int.Parse(query["NUR"]));
+                            string last;
+                            lock (_LogsLock)
+                                last = File.Exists(file) ? File.ReadLines(file).LastOrDefault() ?? "" : "";
+                            Reply(context, last);
+                            break;
+                        case "/sgbdm.php":
+                            var setups = Path.Combine(Folder, "sgbdm", query["get64bits"] == "1" ? "64" : "32");
+                            var setup = Directory.Exists(setups) ? Directory.GetFiles(setups).FirstOrDefault() : null;
+                            SendFile(context, setup ?? "", true);
+                            break;
+                        default:
+                            response.StatusCode = 404;
+                            break;
+                    }
                 }
             }
             catch (Exception exp)
