@@ -46,6 +46,8 @@ namespace ReplicationService
                     }
                     catch (ObjectDisposedException)
                     {
+                        // Mono keeps IsListening true once closed: a closed listener ends the loop.
+                        return;
                     }
             }) { IsBackground = true }.Start();
         }
