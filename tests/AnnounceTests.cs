@@ -52,6 +52,12 @@ public class AnnounceTests
 
         var local = new Announce("127.0.0.1", 3000) { ServiceIPs = "localhost,127.0.0.1" };
         Assert.Equal("127.0.0.1:3000", local.GetHostsList());
+        local.Update(new Announce("127.0.0.1", 3001));
+        Assert.Equal("127.0.0.1:3001", local.GetHostsList());
+
+        // A wildcard stands for a sender name that does not resolve: it goes last.
+        var unresolved = new Announce("unresolvable.invalid", 3000) { ServiceIPs = "0.0.0.0 198.51.100.7" };
+        Assert.Equal("198.51.100.7:3000,unresolvable.invalid:3000", unresolved.GetHostsList());
     }
 
     [Fact]

@@ -214,12 +214,16 @@ namespace RepClient
 			LicenceName = OtherAnnounce.LicenceName;
 			Alias = OtherAnnounce.Alias;
 			Port = OtherAnnounce.Port;
+			// The port is part of every entry of the cached host list.
+			_CacheHostsLists = null;
 			// Address fields are kept when the incoming announce came over IPv6 or this one is
 			// loopback; name, alias and port are always copied.
 			if (!OtherAnnounce.SentInIPv6 && !IsLoopback)
 			{
 				Hostname = OtherAnnounce.Hostname;
 				_SenderIP = OtherAnnounce._SenderIP;
+				_SentInIPv6 = OtherAnnounce._SentInIPv6;
+				_IsLoopBack = OtherAnnounce._IsLoopBack;
 				// Goes through the property setter so the cached host list is cleared.
 				ServiceIPs = OtherAnnounce.ServiceIPs;
 			}
@@ -227,12 +231,14 @@ namespace RepClient
 
 		/// <summary>
 		/// Sort comparison for GetHostsList: a negative result puts A first. Resolution runs on
-		/// every comparison and may throw.
+		/// every comparison; a host that fails to resolve counts as resolving to nothing.
 		/// </summary>
 		private int MeilleureIP(VNWURL A, VNWURL B)
 		{
-			IPAddress[] ipsA = Dns.GetHostAddresses(A.Host);
-			IPAddress[] ipsB = Dns.GetHostAddresses(B.Host);
+			IPAddress[] ipsA = new IPAddress[0];
+			IPAddress[] ipsB = new IPAddress[0];
+			try { ipsA = Dns.GetHostAddresses(A.Host); } catch { }
+			try { ipsB = Dns.GetHostAddresses(B.Host); } catch { }
 
 			// A host that resolves to nothing sorts after one that resolves.
 			if (ipsA.Length == 0 || ipsB.Length == 0)
@@ -267,11 +273,10 @@ namespace RepClient
 			foreach (IPAddress adr in ipsB)
 				loopB |= System.Net.IPAddress.IsLoopback(adr);
 
-			// Hosts with a loopback address sort first here, unlike the ordering in SetSenderIP.
 			if (loopA && !loopB)
-				return -1;
-			if (loopB && !loopA)
 				return 1;
+			if (loopB && !loopA)
+				return -1;
 
 			// Préférence pour une adresse non IPv6 link local
 			bool ll6A = false;
@@ -281,9 +286,9 @@ namespace RepClient
 			foreach (IPAddress adr in ipsB)
 				ll6B |= adr.IsIPv6LinkLocal;
 			if (ll6A && !ll6B)
-				return -1;
-			if (ll6B && !ll6A)
 				return 1;
+			if (ll6B && !ll6A)
+				return -1;
 
 			return 0;
 		}
