@@ -78,6 +78,10 @@ public class WebAPITests : IDisposable
         File.WriteAllText(Path.Combine(_Folder, "a b&c=d.txt"), "odd name");
         Assert.Equal("odd name", _Api.GetString(null, "Files.Download", "file", "a b&c=d.txt"));
         Assert.Throws<ArgumentException>(() => _Api.GetString(null, "Files.Download", "file"));
+        File.WriteAllText(Path.Combine(_Folder, "a+b&c#d.txt"), "odder name");
+        var local = Path.Combine(Helpers.NewFolder(), "odd.txt");
+        _Api.DownloadFile(null, "a+b&c#d.txt", local);
+        Assert.Equal("odder name", File.ReadAllText(local));
     }
 
     [Fact]
@@ -104,5 +108,11 @@ public class WebAPITests : IDisposable
         Assert.False(File.Exists(Path.Combine(_Folder, "hello.txt")));
         Assert.Throws<WebException>(() => _Api.DeleteFile(null, "hello.txt"));
         Assert.Throws<FileNotFoundException>(() => _Api.DeleteFile(null, ""));
+        // Each answer is released: more deletes than the connection limit go through.
+        for (int i = 0; i < 3; i++)
+        {
+            File.WriteAllText(Path.Combine(_Folder, i + ".txt"), "x");
+            _Api.DeleteFile(null, i + ".txt");
+        }
     }
 }

@@ -279,7 +279,7 @@ namespace RepClient
                 var url = new Uri(_WebServiceURI);
 
                 string filePath = serverFilePath.Replace("\\", "/");
-                filePath = PROXY_SYNC_URL + "/" + licence.LicenceID + "/" + _ServicePort + (filePath.Substring(0, 1) == "/" ? filePath : "/core/api/Files.Download?file=" + System.Web.HttpUtility.UrlPathEncode(filePath));
+                filePath = PROXY_SYNC_URL + "/" + licence.LicenceID + "/" + _ServicePort + (filePath.Substring(0, 1) == "/" ? filePath : "/core/api/Files.Download?file=" + Uri.EscapeDataString(filePath));
                 return wc.Download(downloadTraitment, filePath, outPath, resume, maxRetries);
             }
             catch (System.Net.WebException Exp)
@@ -298,7 +298,7 @@ namespace RepClient
             if (wc is null)
                 throw new FileNotFoundException("Non connecté !");
 
-            return wc.Download(downloadTraitment, "/core/api/Files.Download?file=" + System.Web.HttpUtility.UrlPathEncode(serverFilePath), outPath, resume, maxRetries);
+            return wc.Download(downloadTraitment, "/core/api/Files.Download?file=" + Uri.EscapeDataString(serverFilePath), outPath, resume, maxRetries);
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace RepClient
             if ((serverFilePath is null) || serverFilePath == "")
                 throw new FileNotFoundException("Aucun nom de fichier fourni !");
 
-            Get(traitment, "Files.Delete", "file", serverFilePath);
+            Get(traitment, "Files.Delete", "file", serverFilePath).Close();
         }
 
 
@@ -365,8 +365,12 @@ namespace RepClient
                 get
                 {
                     if (_ResponseString is null && !(_ResponseStream is null))
+                    {
                         using (var sReader = new StreamReader(_ResponseStream))
                             _ResponseString = sReader.ReadToEnd();
+                        // The reader closed the stream: ResponseStream rebuilds it from the string.
+                        _ResponseStream = null;
+                    }
                     return _ResponseString;
                 }
             }
