@@ -71,6 +71,8 @@ public class ExportSchemaTests
         }
         Assert.Equal("900150983CD24FB0D6963F7D28E17F72", written);
         Assert.Equal(written, MD5_FileStream.GetFileMD5(file));
+        using (File.OpenRead(file))
+            Assert.Equal(written, MD5_FileStream.GetFileMD5(file));
         Assert.Equal("00FF", MD5_FileStream.GetStringMD5(new byte[] { 0, 255 }));
     }
 }

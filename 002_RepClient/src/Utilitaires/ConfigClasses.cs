@@ -259,7 +259,7 @@ namespace RepClient.Utilitaires
         }
         public static string GetFileMD5(string FilePath)
         {
-            using (FileStream Stream = System.IO.File.Open(FilePath, FileMode.Open))
+            using (FileStream Stream = System.IO.File.OpenRead(FilePath))
             {
                 byte[] buffer = new byte[1024 * 32];
                 var md5 = System.Security.Cryptography.MD5.Create();
