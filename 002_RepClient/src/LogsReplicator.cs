@@ -97,7 +97,7 @@ namespace RepClient
 				_LogSystem.LogFileOpened += _LogSystem_LogFileOpened;
 
 				// Journal number 0 is never replicated, here or in the file-opened handler.
-				foreach (int nur in _Traitment.Logs.LogSystem.ListLogNURs())
+				foreach (int nur in _LogSystem.ListLogNURs())
 					if (nur != 0)
 					{
 						_Positions.TryAdd(nur, new Work());
@@ -171,7 +171,7 @@ namespace RepClient
 					{
 						HttpClient wc = _Replicateur.WebAPI.GetHttpClient();
 						// Flushes pending entries to disk before they are read back.
-						_Traitment.Logs.LogSystem.Flush();
+						_LogSystem.Flush();
 
 						bool more = true;
 
@@ -188,6 +188,8 @@ namespace RepClient
 										_Traitment.CancelCheck();
 
 										var logReader = nurAndWork.Value.LogReader;
+										// Set when the reader stops on a later line than the server's last one.
+										bool sendCurrent = false;
 
 										// Asks the server for its last position when there is no
 										// reader yet or the journal changed since the last load.
@@ -203,23 +205,25 @@ namespace RepClient
 											if (nurPosition == "")
 											{
 												_Traitment.Logs.Warning("Piste de journalisation non trouvée sur le service de réplication parent, nous renvoyons tout !");
-												logReader = LogReader.CreateForNUR(_Traitment.Logs.LogSystem, nurAndWork.Key);
+												logReader = LogReader.CreateForNUR(_LogSystem, nurAndWork.Key);
 											}
 											else
 											{
 												dolog.SetProgress("calcul des journaux à envoyer");
 												ULogParsedLine moved = new ULogParsedLine(nurPosition);
-												logReader = LogReader.CreateForNUR(_Traitment.Logs.LogSystem, nurAndWork.Key, 0, moved.Date);
+												logReader = LogReader.CreateForNUR(_LogSystem, nurAndWork.Key, 0, moved.Date);
 
 												logReader.JumpToDateTime(moved.Date);
 												// Advances past lines up to the server's last date
 												// until its exact last line is reached, so that line
-												// is not sent again.
+												// is not sent again; a later-dated line that stops it is
+												// sent first.
 												if (logReader.CurrentParsedLine != null)
 													while (logReader.CurrentParsedLine.Date <= moved.Date
 														&& logReader.CurrentParsedLine.OriginalLine != moved.OriginalLine)
 														if (!logReader.ReadNext())
 															break;
+												sendCurrent = logReader.CurrentParsedLine != null && logReader.CurrentParsedLine.Date > moved.Date;
 											}
 
 											nurAndWork.Value.LogReader = logReader;
@@ -234,6 +238,8 @@ namespace RepClient
 										using (var requestStream = new StreamWriter(wr.GetRequestStream()))
 										{
 											int logIdx = logReader.CurrentIndex;
+											if (sendCurrent)
+												requestStream.WriteLine(logReader.CurrentParsedLine.OriginalLine);
 											while (logReader.ReadNext())
 											{
 												requestStream.WriteLine(logReader.CurrentParsedLine.OriginalLine);
