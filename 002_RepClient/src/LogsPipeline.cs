@@ -113,6 +113,8 @@ namespace RepClient
 							_HttpClient = null;
 							throw;
 						}
+					else
+						break; // No client: the lines wait for the next flush.
 				}
 		}
 
