@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using RepClient.Utilitaires;
 using Xunit;
 
@@ -10,17 +12,23 @@ public class PostgreSqlDownloaderTests
     public void SetupForThisMachineComesThroughTheProxySetting()
     {
         string bits = Environment.Is64BitOperatingSystem ? "1" : "0";
-        Assert.EndsWith("/sgbdm.php?get64bits=" + bits, PostgreSqlDownloader.GetDownloadUrl());
+        Assert.Equal("https://setupfiles.example/sgbdm.php?get64bits=" + bits, PostgreSqlDownloader.GetDownloadUrl());
 
         var folder = Helpers.NewFolder();
         Directory.CreateDirectory(Path.Combine(folder, "sgbdm", "64"));
         Directory.CreateDirectory(Path.Combine(folder, "sgbdm", "32"));
         File.WriteAllText(Path.Combine(folder, "sgbdm", "64", "setup-x64.exe"), "64 bits");
         File.WriteAllText(Path.Combine(folder, "sgbdm", "32", "setup-x86.exe"), "32 bits");
-        int port = Helpers.FreePort();
+        int port = Helpers.FreePort(), tunnel = Helpers.FreePort();
         var before = WebRequest.DefaultWebProxy;
         var service = Helpers.StartService(port, folder);
-        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+        // The setup server's certificate, made for these tests (openssl req -x509, CN=setupfiles.example):
+        // its own root, trusted here alone.
+        var certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "setupfiles.example.pfx"), "");
+        service.StartTunnel(tunnel, certificate);
+        ServicePointManager.ServerCertificateValidationCallback = (sender, presented, chain, errors) =>
+            (errors & ~SslPolicyErrors.RemoteCertificateChainErrors) == 0 && presented.GetCertHashString() == certificate.GetCertHashString();
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + tunnel);
         try
         {
             WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
@@ -33,6 +41,7 @@ public class PostgreSqlDownloaderTests
         finally
         {
             Environment.SetEnvironmentVariable("http_proxy", null);
+            ServicePointManager.ServerCertificateValidationCallback = null;
             WebRequest.DefaultWebProxy = before;
             service.Dispose();
         }

@@ -1,11 +1,15 @@
 // Stand-in for the parent replication service, which this machine lacks: answers over plain HTTP
 // what the client code calls (ACL.SSL, Files.Download, Files.Delete, Logs.Propagate,
 // Logs.RetrievePosition, and the PostgreSQL setup download reached through http_proxy), from a
-// folder given at start. Propagated log lines are kept in FOLDER/logs/journal-N.log.
+// folder given at start. Propagated log lines are kept in FOLDER/logs/journal-N.log. For HTTPS
+// through http_proxy, StartTunnel answers a proxy's CONNECT with TLS on a certificate it is given.
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -16,6 +20,7 @@ namespace ReplicationService
     {
         private readonly HttpListener _Listener = new HttpListener();
         private readonly object _LogsLock = new object();
+        private TcpListener _Tunnel;
 
         public string Folder { get; }
         public int Port { get; }
@@ -55,6 +60,75 @@ namespace ReplicationService
         public void Dispose()
         {
             _Listener.Close();
+            _Tunnel?.Stop();
+        }
+
+        /// <summary>
+        /// A proxy on loopback port: each CONNECT is answered as the host asked for, in TLS with
+        /// certificate, and the requests inside it go to this service.
+        /// </summary>
+        public void StartTunnel(int port, X509Certificate2 certificate)
+        {
+            var tunnel = new TcpListener(IPAddress.Loopback, port);
+            tunnel.Start();
+            _Tunnel = tunnel;
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try
+                    {
+                        client = tunnel.AcceptTcpClient();
+                    }
+                    catch (Exception)
+                    {
+                        return; // stopped
+                    }
+                    ThreadPool.QueueUserWorkItem(_ => Tunnel(client, certificate));
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        private void Tunnel(TcpClient client, X509Certificate2 certificate)
+        {
+            try
+            {
+                using (client)
+                using (var service = new TcpClient("127.0.0.1", Port))
+                {
+                    var stream = client.GetStream();
+                    var head = new StringBuilder();
+                    int b;
+                    while (!head.ToString().EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0)
+                        head.Append((char)b);
+                    if (!head.ToString().StartsWith("CONNECT "))
+                        return;
+                    var established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+                    stream.Write(established, 0, established.Length);
+                    using (var tls = new SslStream(stream))
+                    {
+                        tls.AuthenticateAsServer(certificate);
+                        var toService = service.GetStream();
+                        // The service closes each connection after its answer, which ends the tunnel.
+                        new Thread(() =>
+                        {
+                            try
+                            {
+                                tls.CopyTo(toService);
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }) { IsBackground = true }.Start();
+                        toService.CopyTo(tls);
+                    }
+                }
+            }
+            catch (Exception exp)
+            {
+                Console.Error.WriteLine(exp);
+            }
         }
 
         public static void Main(string[] args)

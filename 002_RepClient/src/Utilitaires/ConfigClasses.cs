@@ -289,9 +289,9 @@ namespace RepClient.Utilitaires
         {
             string url = "";
             if (OsVersionHelper.Is64BitOperatingSystem())
-                url = "http://setupfiles.example/sgbdm.php?get64bits=1";
+                url = "https://setupfiles.example/sgbdm.php?get64bits=1";
             else
-                url = "http://setupfiles.example/sgbdm.php?get64bits=0";
+                url = "https://setupfiles.example/sgbdm.php?get64bits=0";
             return url;
         }
 
