@@ -95,7 +95,6 @@ namespace ReplicationService
             try
             {
                 using (client)
-                using (var service = new TcpClient("127.0.0.1", Port))
                 {
                     var stream = client.GetStream();
                     var head = new StringBuilder();
@@ -107,6 +106,7 @@ namespace ReplicationService
                     var established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
                     stream.Write(established, 0, established.Length);
                     using (var tls = new SslStream(stream))
+                    using (var service = new TcpClient("127.0.0.1", Port))
                     {
                         tls.AuthenticateAsServer(certificate);
                         var toService = service.GetStream();
