@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using IOLicence;
@@ -39,7 +38,7 @@ public class ExportSchemaTests
     [Fact]
     public void UnknownTokenKindIsSkippedWithAWarning()
     {
-        var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        var folder = Helpers.NewFolder();
         var before = ULog.AppLog;
         ULog.AppLog = new ULog(new ULogSystem(folder), 1);
         try
