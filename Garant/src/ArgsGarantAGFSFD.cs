@@ -76,9 +76,9 @@ namespace Garant
 			foreach (Magasin magasinparam in Parametre.CurrentUser.Params.SystemCache.Magasins)
 			{
 				bool Trouver=false;
-				foreach (var article in _OptionGarant.Magasins)
+				foreach (var magasin in _OptionGarant.Magasins)
 				{
-					if (article.no_magasin == magasinparam.No)
+					if (magasin.no_magasin == magasinparam.No)
 					{
 						Trouver = true;
 						break;

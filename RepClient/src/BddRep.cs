@@ -285,8 +285,8 @@ namespace RepClient
             catch (System.Net.WebException Exp)
             {
                 // Répondre null si un service sync proxy est présent, mais que le poste à la licence est absent
-                var iserror = Exp.Response as System.Net.HttpWebResponse;
-                if (iserror != null && iserror.StatusCode == System.Net.HttpStatusCode.ServiceUnavailable)
+                var errorResponse = Exp.Response as System.Net.HttpWebResponse;
+                if (errorResponse != null && errorResponse.StatusCode == System.Net.HttpStatusCode.ServiceUnavailable)
                     return null;
                 throw;
             }

@@ -43,11 +43,11 @@ namespace RepClient
 			{
 				Position pos = new Position();
 
-				string[] _str = str.Split('.');
-				if (_str.Length == 2)
+				string[] parts = str.Split('.');
+				if (parts.Length == 2)
 				{
-					pos.Index = Convert.ToInt32(_str[0]);
-					pos.Ligne = Convert.ToInt32(_str[1]);
+					pos.Index = Convert.ToInt32(parts[0]);
+					pos.Ligne = Convert.ToInt32(parts[1]);
 				}
 
 				return pos;
@@ -230,7 +230,7 @@ namespace RepClient
 										}
 
 										// Caps a single POST at about 10000 lines.
-										int ensurejump = 10000;
+										int linesLeft = 10000;
 
 										dolog.SetProgress("envoi des journaux ({0}/{1})", nurAndWork.Key, logReader.CurrentPosition);
 										HttpWebRequest wr = wc.GetWebRequest($"/core/api/Logs.Propagate");
@@ -246,7 +246,7 @@ namespace RepClient
 
 												// Stopping at the cap or at a file change sets more,
 												// so the outer loop runs another pass.
-												if (ensurejump-- <= 0 || logReader.CurrentIndex != logIdx)
+												if (linesLeft-- <= 0 || logReader.CurrentIndex != logIdx)
 												{
 													more |= STOP_ON_BUFFER_END;
 													break;

@@ -119,11 +119,11 @@ namespace RepClient
         public IPAddress[] GetListenAdresses()
         {
             Dictionary<string, IPAddress> ips = new Dictionary<string, IPAddress>();
-            foreach (string var in ListenAddress.Split(new char[] { ',', ' ', ';' }))
+            foreach (string address in ListenAddress.Split(new char[] { ',', ' ', ';' }))
             {
-                var theVar = var.Trim();
-                if (theVar != "")
-                    foreach (var addr in ListenAddressDirective.ResolveAddresses(theVar))
+                var theAddress = address.Trim();
+                if (theAddress != "")
+                    foreach (var addr in ListenAddressDirective.ResolveAddresses(theAddress))
                         if (!ips.ContainsKey(addr.ToString()))
                             ips.Add(addr.ToString(), addr);
             }
