@@ -129,7 +129,7 @@ namespace RepClient
 			{
 				// Ordering puts non-loopback before loopback and IPv4 before IPv6 within each
 				// group, so ips[0] is the preferred address.
-				ips.Sort(new Comparison<IPAddress>(
+				ips.Sort(
 				(a, b) =>
 				{
 					if (IPAddress.IsLoopback(a) && IPAddress.IsLoopback(b))
@@ -149,7 +149,7 @@ namespace RepClient
 					if (a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 && b.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
 						return 1;
 					return 0;
-				}));
+				});
 
 				SetSenderIP(ips[0]);
 			}
@@ -351,7 +351,7 @@ namespace RepClient
 			StringBuilder sb = new StringBuilder();
 			//ajout par valeur décroissante de préférence pour l'adresse IP
 			//enleve les doublons en cours
-			hostport.Sort(new Comparison<VNWURL>(MeilleureIP));
+			hostport.Sort(MeilleureIP);
 			Dictionary<string, bool> ajoute = new Dictionary<string, bool>();
 			foreach (VNWURL hp in hostport)
 			{

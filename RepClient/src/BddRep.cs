@@ -31,7 +31,6 @@ namespace RepClient
         {
             if (host != null)
             {
-                _WebServiceURI = "http://";
                 string theHost = host;
                 System.Net.IPAddress ip;
                 if (System.Net.IPAddress.TryParse(theHost, out ip) && ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)

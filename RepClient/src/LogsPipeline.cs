@@ -86,7 +86,7 @@ namespace RepClient
 						try
 						{
 							// Postage des logs
-							var wr = hc.GetWebRequest($"/core/api/Logs.Propagate");
+							var wr = hc.GetWebRequest("/core/api/Logs.Propagate");
 							wr.Method = "POST";
 							using (var stm = new StreamWriter(wr.GetRequestStream()))
 							{
@@ -103,8 +103,7 @@ namespace RepClient
 								while (ligne != null);
 							}
 
-							var resp = wr.GetResponse();
-							resp.Close();
+							wr.GetResponse().Close();
 						}
 						catch (WebException)
 						{

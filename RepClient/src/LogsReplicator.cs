@@ -90,7 +90,7 @@ namespace RepClient
 			_LogSystem = logSystem;
 			_Replicateur = repStream;
 			_Traitment = new ProgressTraitment(
-				LString.From("Réplication des journaux"), (ProgressTraitment)null, ULog.AppLog.CreateLogOperation("send-logs"));
+				LString.From("Réplication des journaux"), null, ULog.AppLog.CreateLogOperation("send-logs"));
 
 			using (_Traitment.Doing("Initialisation du système d'envoi de journalisation"))
 			{
@@ -233,7 +233,7 @@ namespace RepClient
 										int linesLeft = 10000;
 
 										dolog.SetProgress("envoi des journaux ({0}/{1})", nurAndWork.Key, logReader.CurrentPosition);
-										HttpWebRequest wr = wc.GetWebRequest($"/core/api/Logs.Propagate");
+										HttpWebRequest wr = wc.GetWebRequest("/core/api/Logs.Propagate");
 										wr.Method = "POST";
 										using (var requestStream = new StreamWriter(wr.GetRequestStream()))
 										{
@@ -253,8 +253,7 @@ namespace RepClient
 												}
 											}
 										}
-										var response = wr.GetResponse();
-										response.Close();
+										wr.GetResponse().Close();
 									}
 									catch
 									{
@@ -274,7 +273,7 @@ namespace RepClient
 								TimeSpan recycle = new TimeSpan(0, 5, 0);
 								_Traitment.Logs.Error(ex, "erreur dans l'envoi des journaux");
 								dolog.SetProgress("attente de {0} avant réessai", recycle);
-								_Traitment.CancelableSleep((int)(recycle.TotalMilliseconds));
+								_Traitment.CancelableSleep((int)recycle.TotalMilliseconds);
 							}
 						}
 					}

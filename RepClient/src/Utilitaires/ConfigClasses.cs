@@ -298,7 +298,7 @@ namespace RepClient.Utilitaires
         // Telecharge le dernier fichier d'installation de PostgreSql dans OutPath, répond le fichier téléchargé
         public static string DownloadLastPostgreSqlSetup(ProgressTraitment downloadTraitment, string OutPath)
         {
-            return (new NetworkLayer.Utilitaires.HttpClient()).Download(downloadTraitment, GetDownloadUrl(), OutPath).Path;
+            return new NetworkLayer.Utilitaires.HttpClient().Download(downloadTraitment, GetDownloadUrl(), OutPath).Path;
         }
     }
 }
