@@ -264,7 +264,7 @@ namespace RepClient.Utilitaires
                 byte[] buffer = new byte[1024 * 32];
                 var md5 = System.Security.Cryptography.MD5.Create();
                 int read;
-                while ((read = Stream.Read(buffer, 0, 1024 * 32)) > 0)
+                while ((read = Stream.Read(buffer, 0, buffer.Length)) > 0)
                     md5.TransformBlock(buffer, 0, read, null, 0);
                 md5.TransformFinalBlock(new byte[0], 0, 0);
                 return GetStringMD5(md5.Hash);
